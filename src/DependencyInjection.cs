@@ -14,6 +14,7 @@ namespace QuaveTia.Utilities.Clock
     {
         public static IServiceCollection AddHybridClockServices(this IServiceCollection services)
         {
+            services.AddOptions();
             // TryAdd keeps any implementation registered earlier, so a test clock added before
             // this call is left in place.
             services.TryAddTransient<IWallClock, DefaultWallClock>();
