@@ -23,7 +23,7 @@ namespace QuaveTia.Utilities.Clock
         /// Arguments go in the order timestamp, counter, device index: 41 timestamp bits, 12
         /// counter bits and 10 device bits.
         /// </summary>
-        public static MaskConfig Default =>  new MaskConfig(41, 10, 12);
+        public static MaskConfig Default =>  new MaskConfig(41, 12, 10);
 
         private MaskConfig (byte timestampBits, byte counterBits, byte deviceIndexBits)
         {
