@@ -41,8 +41,7 @@ namespace QuaveTia.Utilities.Clock
                 throw new DeviceIndexOutOfRangeException();
             }
 
-            // The upper bound is exclusive here, so a timestamp equal to MaxTimestamp is rejected.
-            if (epoc < 0 || epoc >= MaskConfig.Default.MaxTimestamp)
+            if (epoc < 0 || epoc > MaskConfig.Default.MaxTimestamp)
             {
                 throw new TimestampOutOfRangeException();
             }
