@@ -89,7 +89,7 @@ namespace QuaveTia.Utilities.Clock
         private static DateTime FromEpochMs(long ms)
         {
             var span = TimeSpan.FromMilliseconds(ms);
-            return Epoch.Add(span).DateTime;
+            return Epoch.Add(span).UtcDateTime;
         }
 
         private static long GetMask(byte bits) => (1L << bits) - 1L;

@@ -40,12 +40,12 @@ namespace QuaveTia.Utilities.Clock
         }
 
         /// <summary>
-        /// Returns the DateTime of the epoch offset; with the default UTC epoch that value is UTC.
+        /// Returns the UTC DateTime at the given milliseconds after the epoch.
         /// </summary>
         public DateTime FromEpochMs(long ms)
         {
             var span = TimeSpan.FromMilliseconds(ms);
-            return Options.Epoch.Add(span).DateTime;
+            return Options.Epoch.Add(span).UtcDateTime;
         }
     }
 
