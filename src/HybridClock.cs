@@ -59,15 +59,6 @@ namespace QuaveTia.Utilities.Clock
                     last = _lastGeneratedByDevice[device] = new HybridTimestamp(_timeService.GetUtcNow(), device, 0);
                 }
 
-                // The check is on the stored counter before it is increased, so the counter never
-                // goes past MaxCounter.
-                if (!MaskConfig.Default.IsValidCounter(last.Counter))
-                {
-                    throw new CounterOverflowException(
-                        $"Counter value should be less than {MaskConfig.Default.MaxCounter} but was {last.Counter}"
-                    );
-                }
-
                 var epochDate = _timeService.ToEpochMs(last.DeviceDate);
 
                 // A later millisecond resets the counter to 0. The same or an earlier time keeps
@@ -79,6 +70,15 @@ namespace QuaveTia.Utilities.Clock
                 }
                 else
                 {
+                    // The check is on the stored counter before it is increased, so the counter
+                    // never goes past MaxCounter.
+                    if (!MaskConfig.Default.IsValidCounter(last.Counter))
+                    {
+                        throw new CounterOverflowException(
+                            $"Counter value should be less than {MaskConfig.Default.MaxCounter} but was {last.Counter}"
+                        );
+                    }
+
                     next = new HybridTimestamp(last.DeviceDate, device, last.Counter + 1);
                 }
 
