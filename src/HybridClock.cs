@@ -59,12 +59,12 @@ namespace QuaveTia.Utilities.Clock
                     last = _lastGeneratedByDevice[device] = new HybridTimestamp(_timeService.GetUtcNow(), device, 0);
                 }
 
-                var epochDate = _timeService.ToEpochMs(last.DeviceDate);
+                var lastTimestamp = _timeService.ToEpochMs(last.DeviceDate);
 
                 // A later millisecond resets the counter to 0. The same or an earlier time keeps
                 // the last date and increases the counter, so a clock moving backwards still
                 // yields increasing values.
-                if (epochDate < nowTimestamp)
+                if (lastTimestamp < nowTimestamp)
                 {
                     next = new HybridTimestamp(nowDate, device, 0);
                 }
